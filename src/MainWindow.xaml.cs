@@ -39,8 +39,7 @@ namespace DBJsonUploader
             Mouse.OverrideCursor = Cursors.Wait;
             UploadingState.Visibility = Visibility.Visible;
             // Not awaited, so this handler returns at once and the window stays responsive;
-            // uploadAsync restores the UI itself, and its try/catch covers what happens between
-            // open and close.
+            // uploadAsync restores the UI itself.
             uploadAsync();            
         }
 
@@ -53,19 +52,17 @@ namespace DBJsonUploader
         {
             NetworkCredential nc = new NetworkCredential() { UserName = Username.Text, Password = Passwort.Text };
             Client client = new Client(nc);
-            client.Server = "https://nc.cloud-storage.example";
+            client.Server = System.Configuration.ConfigurationManager.AppSettings["Server"];
             client.BasePath = "/remote.php/webdav/";
             try
             {
-                var f = System.IO.File.Open(DBFile.Text, FileMode.Open);
-                var successdb = await client.Upload(NCFolder.Text, f, System.IO.Path.GetFileName(DBFile.Text));
-                f.Close();
+                var successdb = false;
+                using (var f = System.IO.File.Open(DBFile.Text, FileMode.Open))
+                    successdb = await client.Upload(NCFolder.Text, f, System.IO.Path.GetFileName(DBFile.Text));
 
                 var prj = new ProjectData();
                 var filename = System.IO.Path.GetFileName(DBFile.Text);
-                // NCFolder is inserted as typed, so a folder entered with its own slashes yields
-                // doubled ones.
-                prj.filename = "/" + NCFolder.Text + "/" + filename;
+                prj.filename = "/" + NCFolder.Text.Trim('/') + "/" + filename;
                 prj.name = System.IO.Path.GetFileName(DBFile.Text);
                 prj.description= Description.Text;
                 var s = new JsonSerializerSettings();
@@ -74,11 +71,11 @@ namespace DBJsonUploader
                 var ms = new MemoryStream(Encoding.UTF8.GetBytes(dat));
                 // The descriptor is named after the database without its extension, e.g.
                 // "projekt.db" gives "projekt.json" in the same folder.
-                var jsonsuccess = await client.Upload(NCFolder.Text, ms, System.IO.Path.GetFileNameWithoutExtension(DBFile.Text) + ".json");
+                var jsonsuccess = successdb && await client.Upload(NCFolder.Text, ms, System.IO.Path.GetFileNameWithoutExtension(DBFile.Text) + ".json");
                 ms.Close();
 
-                // Both uploads must report success; a failed database upload still lets the JSON
-                // upload run first.
+                // Both uploads must report success; the JSON upload runs only after the database
+                // upload succeeded.
                 if (successdb && jsonsuccess)
                     MessageBox.Show("Upload ok");
                 else
